@@ -361,7 +361,7 @@ namespace com.galnotia.sw.core.system.io
         {
             try
             {
-                return com.galnotia.sw.core.system.BaseClass.DeserializeGenerics<T>(Read(typeof(T).FullName.ToLower() + ".acfg", null));
+                return com.galnotia.sw.core.BaseClass.DeserializeGenerics<T>(Read(typeof(T).FullName.ToLower() + ".acfg", null));
             }
             catch (Exception)
             {
@@ -376,7 +376,7 @@ namespace com.galnotia.sw.core.system.io
         {
             try
             {
-                return await com.galnotia.sw.core.system.BaseClass.DeserializeGenericsAsync<T>(Read(typeof(T).FullName.ToLower() + ".acfg", null));
+                return await com.galnotia.sw.core.BaseClass.DeserializeGenericsAsync<T>(Read(typeof(T).FullName.ToLower() + ".acfg", null));
             }
             catch (Exception)
             {
