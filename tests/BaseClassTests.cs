@@ -5,14 +5,14 @@ using Xunit;
 
 namespace com.galnotia.sw.core.tests
 {
+	public class Person
+	{
+		public String Name { get; set; }
+		public Int32 Age { get; set; }
+	}
+
 	public class BaseClassTests
 	{
-		public class Person
-		{
-			public String Name { get; set; }
-			public Int32 Age { get; set; }
-		}
-
 		[Fact]
 		public async Task Json_RoundTripsAnObject_AndAnswersNeutrallyOnNoInput()
 		{
@@ -27,6 +27,14 @@ namespace com.galnotia.sw.core.tests
 			Assert.Null(BaseClass.DeserializeGenerics<Person>(String.Empty));
 			Assert.Null(BaseClass.Deserialize((String)null));
 			Assert.Equal(0, BaseClass.DeserializeGenerics<Int32>("not json"));
+		}
+
+		[Fact]
+		public async Task PingAsync_AnswersTheCurrentUtcTicks()
+		{
+			Int64 Before = System.DateTime.UtcNow.Ticks;
+			Int64 Ticks = await BaseClass.PingAsync();
+			Assert.InRange(Ticks, Before, System.DateTime.UtcNow.Ticks);
 		}
 	}
 }

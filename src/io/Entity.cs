@@ -78,7 +78,7 @@ namespace com.galnotia.sw.core.system.io
                 FileInfo = new FileInfo(typeof(T).FullName.ToLower() + ".ajson");
                 if (string.IsNullOrEmpty(FileName) == false)
                 {
-                    if (System.IO.File.Exists(new FileInfo(FileName).FullName + FileInfo.Extension))
+                    if (System.IO.File.Exists(new FileInfo(FileName).FullName + (string.IsNullOrEmpty(FileExtension) ? FileInfo.Extension : "." + FileExtension)))
                         FileInfo = new FileInfo(new FileInfo(FileName).FullName + FileInfo.Extension);
                     else
                         FileInfo = new FileInfo(new FileInfo(Path.Combine(new FileInfo(FileName + FileInfo.Extension).FullName, FileInfo.Name)).FullName);
@@ -104,7 +104,7 @@ namespace com.galnotia.sw.core.system.io
                 FileInfo = new FileInfo(typeof(T).FullName.ToLower() + ".ajson");
                 if (string.IsNullOrEmpty(FileName) == false)
                 {
-                    if (System.IO.File.Exists(new FileInfo(FileName).FullName + FileInfo.Extension))
+                    if (System.IO.File.Exists(new FileInfo(FileName).FullName + (string.IsNullOrEmpty(FileExtension) ? FileInfo.Extension : "." + FileExtension)))
                         FileInfo = new FileInfo(new FileInfo(FileName).FullName + FileInfo.Extension);
                     else
                         FileInfo = new FileInfo(new FileInfo(Path.Combine(new FileInfo(FileName + FileInfo.Extension).FullName, FileInfo.Name)).FullName);

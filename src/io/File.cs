@@ -109,9 +109,9 @@ namespace com.galnotia.sw.core.system.io
                 }
                 if (Mutex.WaitOne() == true)
                 {
-                    using (FileStream FileStream = new FileStream(FileInfo.FullName, (Append == true ? FileMode.Append : ((Overwrite == true ? FileMode.Create : FileMode.Open))), FileAccess.ReadWrite))
+                    using (FileStream FileStream = new FileStream(FileInfo.FullName, (Append == true ? FileMode.Append : ((Overwrite == true ? FileMode.Create : FileMode.Open))), FileAccess.Write))
                     {
-                        FileStream.Position = 0;
+                        if (Append == false) FileStream.Position = 0;
                         FileStream.Write(Content, 0, Content.Length);
                         FileStream.Flush();
                     }
@@ -141,6 +141,7 @@ namespace com.galnotia.sw.core.system.io
         {
             Mutex Mutex = null;
             FileInfo FileInfo = null;
+            await Task.Yield(); // the mutex is taken and released on this one thread: no await holds it
             try
             {
                 try
@@ -159,11 +160,11 @@ namespace com.galnotia.sw.core.system.io
                     }
                     if (Mutex.WaitOne() == true)
                     {
-                        using (FileStream FileStream = new FileStream(FileInfo.FullName, (Append == true ? FileMode.Append : ((Overwrite == true ? FileMode.Create : FileMode.Open))), FileAccess.ReadWrite))
+                        using (FileStream FileStream = new FileStream(FileInfo.FullName, (Append == true ? FileMode.Append : ((Overwrite == true ? FileMode.Create : FileMode.Open))), FileAccess.Write))
                         {
-                            FileStream.Position = 0;
-                            await FileStream.WriteAsync(Content, 0, Content.Length);
-                            await FileStream.FlushAsync();
+                            if (Append == false) FileStream.Position = 0;
+                            FileStream.Write(Content, 0, Content.Length);
+                            FileStream.Flush();
                         }
                     }
                     return true;

@@ -83,7 +83,7 @@ namespace com.galnotia.sw.core.system.io
             try
             {
                 if (Data == null) throw new Exception("No data submited");
-                return Write(typeof(T).FullName.ToLower(), Serialize(Data));
+                return Write(typeof(T).FullName.ToLower(), Newtonsoft.Json.JsonConvert.SerializeObject(Data));
             }
             catch (Exception)
             {
