@@ -42,25 +42,24 @@ namespace com.galnotia.sw.core.tests
 		[Fact]
 		public async Task DateTime_StampsTheClock()
 		{
-			var Stamps = new List<Tuple<Func<Boolean, Task<String>>, Int32, Int32>>
+			async Task Check(Func<Boolean, Task<String>> Stamp, Int32 Start, Int32 Length)
 			{
-				Tuple.Create<Func<Boolean, Task<String>>, Int32, Int32>(Core.DateTime.YyyyMmDdHhMmSsMmm, 0, 17),
-				Tuple.Create<Func<Boolean, Task<String>>, Int32, Int32>(Core.DateTime.YyyyMmDdHhMmSs, 0, 14),
-				Tuple.Create<Func<Boolean, Task<String>>, Int32, Int32>(Core.DateTime.YyyyMmDdHhMm, 0, 12),
-				Tuple.Create<Func<Boolean, Task<String>>, Int32, Int32>(Core.DateTime.YyyyMmDd, 0, 8),
-				Tuple.Create<Func<Boolean, Task<String>>, Int32, Int32>(Core.DateTime.HhMmSsMmm, 8, 9),
-				Tuple.Create<Func<Boolean, Task<String>>, Int32, Int32>(Core.DateTime.HhMmSs, 8, 6),
-				Tuple.Create<Func<Boolean, Task<String>>, Int32, Int32>(Core.DateTime.HhMm, 8, 4),
-			};
-			foreach (Boolean IsLocalTime in new[] { false, true })
-				foreach (var Stamp in Stamps)
+				foreach (Boolean IsLocalTime in new[] { false, true })
 				{
 					String Before = (IsLocalTime ? System.DateTime.Now : System.DateTime.UtcNow).ToString("yyyyMMddHHmmssfff");
-					String Value = await Stamp.Item1(IsLocalTime);
+					String Value = await Stamp(IsLocalTime);
 					String After = (IsLocalTime ? System.DateTime.Now : System.DateTime.UtcNow).ToString("yyyyMMddHHmmssfff");
-					Assert.Equal(Stamp.Item3, Value.Length);
-					Assert.InRange(Value, Before.Substring(Stamp.Item2, Stamp.Item3), After.Substring(Stamp.Item2, Stamp.Item3));
+					Assert.Equal(Length, Value.Length);
+					Assert.InRange(Value, Before.Substring(Start, Length), After.Substring(Start, Length));
 				}
+			}
+			await Check(Core.DateTime.YyyyMmDdHhMmSsMmm, 0, 17);
+			await Check(Core.DateTime.YyyyMmDdHhMmSs, 0, 14);
+			await Check(Core.DateTime.YyyyMmDdHhMm, 0, 12);
+			await Check(Core.DateTime.YyyyMmDd, 0, 8);
+			await Check(Core.DateTime.HhMmSsMmm, 8, 9);
+			await Check(Core.DateTime.HhMmSs, 8, 6);
+			await Check(Core.DateTime.HhMm, 8, 4);
 		}
 
 		[Fact]
