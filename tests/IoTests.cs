@@ -32,6 +32,12 @@ namespace com.galnotia.sw.core.tests
 			Assert.True(System.IO.File.Exists("ann.json"));
 			Assert.Equal("Ann", Entity.Read<Person>("ann", "json").Name);
 			Assert.Equal("Ann", (await Entity.ReadAsync<Person>("ann", "json")).Name);
+
+			// a folder name: the entity under its type's name in that folder
+			Directory.CreateDirectory("store");
+			Assert.True(Entity.Write(new Person { Name = "Kept" }, Path.Combine("store", typeof(Person).FullName.ToLower())));
+			Assert.Equal("Kept", Entity.Read<Person>("store").Name);
+			Assert.Equal("Kept", (await Entity.ReadAsync<Person>("store")).Name);
 		}
 
 		[Fact]
@@ -42,6 +48,10 @@ namespace com.galnotia.sw.core.tests
 			Assert.True(File.Write(Name, " world", true, null, false));
 			Assert.True(await File.WriteAsync(Name, "!", true, null, false));
 			Assert.Equal("hello world!", File.Read(Name, null));
+			Assert.True(File.Write(Name, " Append", true));
+			Assert.True(await File.WriteAsync(Name, " again", true));
+			Assert.Equal("hello world! Append again", File.Read(Name, null));
+			Assert.True(File.Write(Name, "hello world!", false, null, false));
 
 			Assert.True(await File.CopyAsync(Name, Copy));
 			Assert.True(File.Move(Copy, Moved));
@@ -49,6 +59,8 @@ namespace com.galnotia.sw.core.tests
 			Assert.Equal("hello world!", await File.ReadAsync(Moved, null));
 			Assert.True(File.Delete(Moved));
 			Assert.False(System.IO.File.Exists(Moved));
+			Assert.True(await File.WriteAsync(Moved, "new", false, null, false));
+			Assert.Equal("new", File.Read(Moved, null));
 
 			for (Int32 i = 0; i < 10; i++)
 			{
@@ -63,7 +75,10 @@ namespace com.galnotia.sw.core.tests
 			String Name = Path.Combine(NewFolder(), "locked.txt");
 			File.Write(Name, "x");
 			using (new FileStream(Name, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+			{
 				Assert.True(await File.IsFileLockedAsync(Name));
+				Assert.Null(File.Read(Name, null));
+			}
 			Assert.False(File.IsFileLocked(Name));
 		}
 
@@ -99,6 +114,13 @@ namespace com.galnotia.sw.core.tests
 			String Name = "core-tests-" + Guid.NewGuid().ToString("N");
 			Assert.True(MemoryFile.Write(Name, "hello"));
 			Assert.Equal("hello", await MemoryFile.ReadAsync(Name));
+			Assert.True(MemoryFile.Write(Name, "one\ntwo"));
+			Assert.Equal("one\ntwo", MemoryFile.Read(Name));
+			String Page = new String('x', 4096);
+			Assert.True(MemoryFile.Write(Name, Page));
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			Assert.Equal(Page, MemoryFile.Read(Name));
 
 			Assert.True(await MemoryFile.WriteAsync(new Person { Name = "Shared", Age = 3 }));
 			Assert.Equal("Shared", MemoryFile.Read<Person>().Name);

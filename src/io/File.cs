@@ -98,7 +98,7 @@ namespace com.galnotia.sw.core.system.io
                 if (string.IsNullOrEmpty(FileName) == true || Content == null || Content.LongLength < 1) throw new Exception("No file name or content was supplied");
                 FileInfo = new FileInfo(FileName);
                 if (FileInfo == null) throw new Exception("FileName does not match valid conventions");
-                if (Overwrite == true) if (System.IO.File.Exists(Path.Combine(FileInfo.FullName))) System.IO.File.Delete(Path.Combine(FileInfo.FullName));
+                if (Overwrite == true && Append == false) if (System.IO.File.Exists(Path.Combine(FileInfo.FullName))) System.IO.File.Delete(Path.Combine(FileInfo.FullName));
                 try
                 {
                     Mutex = Mutex.OpenExisting(@"Global\" + FileInfo.Name.ToLower() + File.EXT_MUTEX);
@@ -109,7 +109,7 @@ namespace com.galnotia.sw.core.system.io
                 }
                 if (Mutex.WaitOne() == true)
                 {
-                    using (FileStream FileStream = new FileStream(FileInfo.FullName, (Append == true ? FileMode.Append : ((Overwrite == true ? FileMode.Create : FileMode.Open))), FileAccess.Write))
+                    using (FileStream FileStream = new FileStream(FileInfo.FullName, (Append == true ? FileMode.Append : FileMode.Create), FileAccess.Write))
                     {
                         if (Append == false) FileStream.Position = 0;
                         FileStream.Write(Content, 0, Content.Length);
@@ -149,7 +149,7 @@ namespace com.galnotia.sw.core.system.io
                     if (string.IsNullOrEmpty(FileName) == true || Content == null || Content.LongLength < 1) throw new Exception("No file name or content was supplied");
                     FileInfo = new FileInfo(FileName);
                     if (FileInfo == null) throw new Exception("FileName does not match valid conventions");
-                    if (Overwrite == true) if (System.IO.File.Exists(Path.Combine(FileInfo.FullName))) System.IO.File.Delete(Path.Combine(FileInfo.FullName));
+                    if (Overwrite == true && Append == false) if (System.IO.File.Exists(Path.Combine(FileInfo.FullName))) System.IO.File.Delete(Path.Combine(FileInfo.FullName));
                     try
                     {
                         Mutex = Mutex.OpenExisting(@"Global\" + FileInfo.Name.ToLower() + File.EXT_MUTEX);
@@ -160,7 +160,7 @@ namespace com.galnotia.sw.core.system.io
                     }
                     if (Mutex.WaitOne() == true)
                     {
-                        using (FileStream FileStream = new FileStream(FileInfo.FullName, (Append == true ? FileMode.Append : ((Overwrite == true ? FileMode.Create : FileMode.Open))), FileAccess.Write))
+                        using (FileStream FileStream = new FileStream(FileInfo.FullName, (Append == true ? FileMode.Append : FileMode.Create), FileAccess.Write))
                         {
                             if (Append == false) FileStream.Position = 0;
                             FileStream.Write(Content, 0, Content.Length);
@@ -186,7 +186,8 @@ namespace com.galnotia.sw.core.system.io
 
         public static string Read(string FileName, Encoding Encoding = null)
         {
-            return (Encoding == null) ? System.Text.Encoding.UTF8.GetString(Read(FileName)) : Encoding.GetString(Read(FileName));
+            Byte[] Data = Read(FileName);
+            return (Data == null) ? null : (Encoding == null) ? System.Text.Encoding.UTF8.GetString(Data) : Encoding.GetString(Data);
         }
         public static Byte[] Read(string FileName)
         {

@@ -10,6 +10,8 @@ namespace com.galnotia.sw.core.system.io
     {
         private const string EXT_MUTEX = ".memory.mutex";
         private const string EXT_MMF = ".mmf";
+        // a named map lives only while a handle to it is open: this one holds each name's last write
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, System.IO.MemoryMappedFiles.MemoryMappedFile> MemoryMappedFiles = new System.Collections.Concurrent.ConcurrentDictionary<string, System.IO.MemoryMappedFiles.MemoryMappedFile>();
 
         public MemoryFile()
         {
@@ -46,9 +48,11 @@ namespace com.galnotia.sw.core.system.io
                 }
                 if (Mutex.WaitOne() == true)
                 {
-                    MemoryMappedFile = System.IO.MemoryMappedFiles.MemoryMappedFile.CreateOrOpen(FileName.ToLower() + MemoryFile.EXT_MMF, System.Text.Encoding.UTF8.GetByteCount(Content));
+                    if (MemoryFile.MemoryMappedFiles.TryRemove(FileName.ToLower(), out MemoryMappedFile) == true) MemoryMappedFile.Dispose();
+                    MemoryMappedFile = System.IO.MemoryMappedFiles.MemoryMappedFile.CreateOrOpen(FileName.ToLower() + MemoryFile.EXT_MMF, System.Text.Encoding.UTF8.GetByteCount(Content) + 1);
+                    MemoryFile.MemoryMappedFiles[FileName.ToLower()] = MemoryMappedFile;
                     StreamWriter = new StreamWriter(MemoryMappedFile.CreateViewStream());
-                    StreamWriter.WriteLine(Content);
+                    StreamWriter.Write(Content + "\0");
                     StreamWriter.Close();
                 }
                 return true;
@@ -120,7 +124,7 @@ namespace com.galnotia.sw.core.system.io
                     using (MemoryMappedFile = System.IO.MemoryMappedFiles.MemoryMappedFile.OpenExisting(FileName.ToLower() + MemoryFile.EXT_MMF))
                     {
                         Reader = new StreamReader(MemoryMappedFile.CreateViewStream());
-                        string Data = Reader.ReadLine();
+                        string Data = Reader.ReadToEnd().Split('\0')[0];
                         return Data;
                     }
                 }
