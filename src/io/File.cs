@@ -82,7 +82,7 @@ namespace com.galnotia.sw.core.system.io
         }
         public static async Task<bool> IsFileLockedAsync(string FileName)
         {
-            return await Task<bool>.Run<bool>(() => IsFileLocked(FileName));
+            return await Task.Run(() => IsFileLocked(FileName));
         }
 
         public static bool Write(string FileName, string Content, bool Append = false, Encoding Encoding = null, bool Overwrite = true)
@@ -240,11 +240,11 @@ namespace com.galnotia.sw.core.system.io
         }
         public static async Task<string> ReadAsync(string FileName, Encoding Encoding = null)
         {
-            return await Task<string>.Run(() => { return Read(FileName, Encoding); });
+            return await Task.Run(() => { return Read(FileName, Encoding); });
         }
         public static async Task<Byte[]> ReadAsync(string FileName)
         {
-            return await Task<byte[]>.Run(() => { return Read(FileName); });
+            return await Task.Run(() => { return Read(FileName); });
         }
 
         public static bool Delete(string FileName)
@@ -287,7 +287,7 @@ namespace com.galnotia.sw.core.system.io
         }
         public static async Task<bool> DeleteAsync(string FileName)
         {
-            return await Task<bool>.Run(() => { return Delete(FileName); });
+            return await Task.Run(() => { return Delete(FileName); });
         }
 
         public static bool Copy(string Src, string Dst, bool Overwrite = true)
@@ -311,7 +311,7 @@ namespace com.galnotia.sw.core.system.io
         }
         public static async Task<bool> CopyAsync(string Src, string Dst, bool Overwrite = true)
         {
-            return await Task<bool>.Run(() => { return Copy(Src, Dst, Overwrite); });
+            return await Task.Run(() => { return Copy(Src, Dst, Overwrite); });
         }
 
         public static bool Move(string Src, string Dst, bool Overwrite = true)
@@ -335,7 +335,7 @@ namespace com.galnotia.sw.core.system.io
         }
         public static async Task<bool> MoveAsync(string Src, string Dst, bool Overwrite = true)
         {
-            return await Task<bool>.Run(() => { return Move(Src, Dst, Overwrite); });
+            return await Task.Run(() => { return Move(Src, Dst, Overwrite); });
         }
 
         public static bool ConfigWrite<T>(T Entity)
@@ -356,7 +356,7 @@ namespace com.galnotia.sw.core.system.io
         }
         public static async Task<bool> ConfigWriteAsync<T>(T Entity)
         {
-            return await Task<bool>.Run(() => { return ConfigWrite<T>(Entity); });
+            return await Task.Run(() => { return ConfigWrite<T>(Entity); });
         }
 
         public static T ConfigRead<T>()
@@ -424,7 +424,7 @@ namespace com.galnotia.sw.core.system.io
         {
             try
             {
-                return await Task<bool>.Run(() => { return Rotate(FileName, ShadowCopies); });
+                return await Task.Run(() => { return Rotate(FileName, ShadowCopies); });
             }
             catch (Exception)
             {

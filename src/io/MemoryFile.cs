@@ -79,7 +79,7 @@ namespace com.galnotia.sw.core.system.io
         }
         public static async Task<bool> WriteAsync(string FileName, string Content)
         {
-            return await Task<bool>.Run(() => { return Write(FileName, Content); });
+            return await Task.Run(() => { return Write(FileName, Content); });
         }
 
         public static bool Write<T>(T Data)
@@ -100,7 +100,7 @@ namespace com.galnotia.sw.core.system.io
         }
         public static async Task<bool> WriteAsync<T>(T Data)
         {
-            return await Task<bool>.Run(() => { return Write<T>(Data); });
+            return await Task.Run(() => { return Write<T>(Data); });
         }
 
 
@@ -151,7 +151,7 @@ namespace com.galnotia.sw.core.system.io
         }
         public static async Task<string> ReadAsync(string FileName)
         {
-            return await Task<string>.Run(() => { return Read(FileName); });
+            return await Task.Run(() => { return Read(FileName); });
         }
 
         public static T Read<T>()
