@@ -81,7 +81,7 @@ namespace com.galnotia.sw.core.system.io
                     if (System.IO.File.Exists(new FileInfo(FileName).FullName + (string.IsNullOrEmpty(FileExtension) ? FileInfo.Extension : "." + FileExtension)))
                         FileInfo = new FileInfo(new FileInfo(FileName).FullName + FileInfo.Extension);
                     else
-                        FileInfo = new FileInfo(new FileInfo(Path.Combine(new FileInfo(FileName).FullName, FileInfo.Name)).FullName);
+                        FileInfo = new FileInfo(Path.Combine(new FileInfo(FileName).FullName, FileInfo.Name));
                 }
                 if (string.IsNullOrEmpty(FileExtension) == false) FileInfo = new FileInfo(Path.Combine(FileInfo.Directory.FullName, FileInfo.Name.Substring(0, (FileInfo.Name.Length - FileInfo.Extension.Length))) + "." + FileExtension);
                 if (System.IO.File.Exists(FileInfo.FullName) == false) throw new Exception("File does not exists");
@@ -107,7 +107,7 @@ namespace com.galnotia.sw.core.system.io
                     if (System.IO.File.Exists(new FileInfo(FileName).FullName + (string.IsNullOrEmpty(FileExtension) ? FileInfo.Extension : "." + FileExtension)))
                         FileInfo = new FileInfo(new FileInfo(FileName).FullName + FileInfo.Extension);
                     else
-                        FileInfo = new FileInfo(new FileInfo(Path.Combine(new FileInfo(FileName).FullName, FileInfo.Name)).FullName);
+                        FileInfo = new FileInfo(Path.Combine(new FileInfo(FileName).FullName, FileInfo.Name));
                 }
                 if (string.IsNullOrEmpty(FileExtension) == false) FileInfo = new FileInfo(Path.Combine(FileInfo.Directory.FullName, FileInfo.Name.Substring(0, (FileInfo.Name.Length - FileInfo.Extension.Length))) + "." + FileExtension);
                 if (System.IO.File.Exists(FileInfo.FullName) == false) throw new Exception("File does not exists");

@@ -98,7 +98,7 @@ namespace com.galnotia.sw.core.system.io
                 if (string.IsNullOrEmpty(FileName) == true || Content == null || Content.LongLength < 1) throw new Exception("No file name or content was supplied");
                 FileInfo = new FileInfo(FileName);
                 if (FileInfo == null) throw new Exception("FileName does not match valid conventions");
-                if (Overwrite == true && Append == false) if (System.IO.File.Exists(Path.Combine(FileInfo.FullName))) System.IO.File.Delete(Path.Combine(FileInfo.FullName));
+                if (Overwrite == true && Append == false) if (System.IO.File.Exists(FileInfo.FullName)) System.IO.File.Delete(FileInfo.FullName);
                 try
                 {
                     Mutex = Mutex.OpenExisting(@"Global\" + FileInfo.Name.ToLower() + File.EXT_MUTEX);
@@ -149,7 +149,7 @@ namespace com.galnotia.sw.core.system.io
                     if (string.IsNullOrEmpty(FileName) == true || Content == null || Content.LongLength < 1) throw new Exception("No file name or content was supplied");
                     FileInfo = new FileInfo(FileName);
                     if (FileInfo == null) throw new Exception("FileName does not match valid conventions");
-                    if (Overwrite == true && Append == false) if (System.IO.File.Exists(Path.Combine(FileInfo.FullName))) System.IO.File.Delete(Path.Combine(FileInfo.FullName));
+                    if (Overwrite == true && Append == false) if (System.IO.File.Exists(FileInfo.FullName)) System.IO.File.Delete(FileInfo.FullName);
                     try
                     {
                         Mutex = Mutex.OpenExisting(@"Global\" + FileInfo.Name.ToLower() + File.EXT_MUTEX);

@@ -124,8 +124,7 @@ namespace com.galnotia.sw.core.system.io
                     using (MemoryMappedFile = System.IO.MemoryMappedFiles.MemoryMappedFile.OpenExisting(FileName.ToLower() + MemoryFile.EXT_MMF))
                     {
                         Reader = new StreamReader(MemoryMappedFile.CreateViewStream());
-                        string Data = Reader.ReadToEnd().Split('\0')[0];
-                        return Data;
+                        return Reader.ReadToEnd().Split('\0')[0];
                     }
                 }
                 return null;

@@ -57,7 +57,7 @@ namespace com.galnotia.sw.core.system.net
                         if (ccAddress != null) foreach (var ad in ccAddress) mail.CC.Add(ad);
                         if (bccAddress != null) foreach (var ad in bccAddress) mail.Bcc.Add(ad);
 
-                        if (SmtpAttachments != null && SmtpAttachments?.Count >= 0)
+                        if (SmtpAttachments != null)
                         {
                             msl = new List<MemoryStream>();
 
@@ -148,7 +148,7 @@ namespace com.galnotia.sw.core.system.net
                         if (ccAddress != null) foreach (var ad in ccAddress) mail.CC.Add(ad);
                         if (bccAddress != null) foreach (var ad in bccAddress) mail.Bcc.Add(ad);
 
-                        if (SmtpAttachments != null && SmtpAttachments?.Count >= 0)
+                        if (SmtpAttachments != null)
                         {
                             msl = new List<MemoryStream>();
 
